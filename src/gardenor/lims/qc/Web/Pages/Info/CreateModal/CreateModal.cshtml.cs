@@ -1,0 +1,62 @@
+using gardenor.lims.qc.GlabProxy;
+using gardenor.lims.qc.Permissions;
+using gardenor.lims.qc.QC.DDLsResult;
+using gardenor.lims.qc.QC.Info;
+using gardenor.lims.qc.QC.Level;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Rendering;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
+{
+    /// <summary>
+    /// Creating a lot requires the qc.Info.Create permission.
+    /// </summary>
+    [Authorize("qc.Info.Create")]
+    public class IndexModel : qcPageModel
+    {
+        public IConfiguredGlabProxy GlabProxyConfigured;
+        [BindProperty]
+        public CreateUpdateQCInfoDto Info { get; set; }
+        public List<SelectListItem> LabDepartmentsSelectList { get; set; } = new List<SelectListItem>();
+        public List<SelectListItem> ResultTypeEnumList { get; set; } = new List<SelectListItem>();
+        /// <summary>
+        /// Left empty on GET; the level options are expected to be filled after a result type is
+        /// chosen.
+        /// </summary>
+        [BindProperty]
+        public List<SelectListItem> QCLevelList { get; set; } = new List<SelectListItem>();
+        public IndexModel(IConfiguredGlabProxy glabProxyConfigured)
+        {
+            GlabProxyConfigured = glabProxyConfigured;
+        }
+        /// <summary>
+        /// Only fills the dropdown sources; Info stays null until a post binds it.
+        /// </summary>
+        public async Task OnGetAsync()
+        {
+            string labDepartmentsResult = await GlabProxyConfigured.GetLabDepartmentsAsync().ConfigureAwait(false);
+            var labDepartmentsList = JsonConvert.DeserializeObject<GlabDDLResultDto>(labDepartmentsResult).Data;
+            LabDepartmentsSelectList = labDepartmentsList.Select(x => new SelectListItem(x.Value, x.Key.ToString())).ToList();
+
+            // Option values are the enum's integer values, so posted result types map straight
+            // back to QCResultType.
+            foreach (var value in Enum.GetValues(typeof(QCResultType)))
+            {
+
+                ResultTypeEnumList.Add(new SelectListItem
+                {
+
+                    Value = ((int)value).ToString(),
+                    Text = ((QCResultType)value).ToString()
+                });
+
+            }
+        }
+    }
+}

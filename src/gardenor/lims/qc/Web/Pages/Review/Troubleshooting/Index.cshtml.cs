@@ -1,0 +1,37 @@
+using System;
+using System.Threading.Tasks;
+using gardenor.lims.qc.Localization;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Extensions.Localization;
+using gardenor.lims.qc.Review;
+using gardenor.lims.shared;
+using gardenor.lims.shared.Web.Pages;
+using Volo.Abp.AspNetCore.Mvc.UI.Bootstrap.TagHelpers.Modal;
+using Volo.Abp.Data;
+using gardenor.lims.qc.Result.Repositories;
+using gardenor.lims.qc.Domain.Shared.Review;
+
+namespace gardenor.lims.qc.Web.Pages.Review.Troubleshooting
+{
+    public class IndexModel : qcPageModel
+    {        
+        public string Test { get; set; }
+        public string Instrument { get; set; }
+        public qcTroubleshootingNoteDTO Result { get; set; }
+        /// <summary>
+        /// Each page instance generates a fresh value, so every render hands its script a distinct
+        /// chart id.
+        /// </summary>
+        public Guid? ChartId { get; set; } = Guid.NewGuid();
+        public async Task OnGetAsync()
+        {
+            this.Result = await controlRuleManager.GetFailedQCResultForTroubleshooting(this.LabLocationId);
+            // Copied into flat properties so the read-only test and instrument fields bind by
+            // short names.
+            this.Test = this.Result.QcResult.TestResult.Test.Name;
+            this.Instrument = this.Result.QcResult.TestResult.Device.Name;
+        }
+    }
+}
