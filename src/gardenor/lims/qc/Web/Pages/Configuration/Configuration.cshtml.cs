@@ -1,9 +1,7 @@
 using gardenor.lims.qc.GlabProxy;
 using gardenor.lims.qc.QC.DDLsResult;
 using gardenor.lims.qc.QC.Info;
-using gardenor.lims.qc.QC.Instrument;
 using gardenor.lims.qc.QC.SettingsTemplate;
-using gardenor.lims.qc.QC.Test;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;

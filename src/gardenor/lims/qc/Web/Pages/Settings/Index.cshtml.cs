@@ -9,7 +9,6 @@ using Microsoft.Extensions.Options;
 using gardenor.lims.qc.Localization;
 using gardenor.lims.qc.QC.SettingsTemplate;
 using gardenor.lims.qc.Utility;
-using gardenor.lims.shared.MvcPagination;
 using System;
 using System.Linq;
 using Volo.Abp.Application.Dtos;
@@ -18,7 +17,7 @@ namespace gardenor.lims.qc.Web.Pages.Settings
 {
     public class IndexModel : qcPageModel
     {
-        private readonly ISettingsTemplateAppService _settingsTemplateAppService;
+        private readonly IQCSettingsTemplateAppService _settingsTemplateAppService;
         private readonly Microsoft.Extensions.Configuration.IConfiguration _configuration;
         public PagerModel PagerModel;
         public int? StartPage;
@@ -26,22 +25,22 @@ namespace gardenor.lims.qc.Web.Pages.Settings
         public int? CurrentPage;
         public int? TotalPages;
 
-        public ListResultDto<QCSettingsTemplateDto> Templates = new ListResultDto<QCSettingsTemplateDto>();
-        public IndexModel(ISettingsTemplateAppService settingsTemplateAppService, Microsoft.Extensions.Configuration.IConfiguration configuration)
+        public PagedResultDto<QCSettingsTemplateDto> Templates = new PagedResultDto<QCSettingsTemplateDto>();
+        public IndexModel(IQCSettingsTemplateAppService settingsTemplateAppService, Microsoft.Extensions.Configuration.IConfiguration configuration)
         {
             _settingsTemplateAppService = settingsTemplateAppService;
             _configuration = configuration;
         }
         public async Task OnGetAsync()
         {
-            var filter = new QCSettingsTemplatePagedAndSoredRequestDto();
+            var filter = new QCSettingsTemplateGetListInput();
 
             filter.MaxResultCount = Convert.ToInt32(_configuration[$"{qcConsts.LocalizationSourceName}:qc_Settings_ResultCount"]);
             Templates = await _settingsTemplateAppService.GetListAsync(filter);
 
             TotalPages = (int)Math.Ceiling((decimal)Templates.TotalCount / (decimal)filter.MaxResultCount);
 
-            this.CurrentPage = filter.Offset == 0 ? 1 : (filter.Offset / filter.MaxResultCount + 1);
+            this.CurrentPage = filter.SkipCount == 0 ? 1 : (filter.SkipCount / filter.MaxResultCount + 1);
 
             ManagePagesDisplay((int)TotalPages);
         }

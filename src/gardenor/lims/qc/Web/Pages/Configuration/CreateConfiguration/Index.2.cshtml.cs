@@ -1,7 +1,6 @@
 using gardenor.lims.qc.GlabProxy;
 using gardenor.lims.qc.QC.Configuration;
 using gardenor.lims.qc.QC.SettingsTemplate;
-using gardenor.lims.qc.QC.TestConfiguration;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
@@ -19,7 +18,7 @@ namespace gardenor.lims.qc.Web.Pages.Configuration.CreateConfiguration
     /// Page model for creating a QC configuration; requires the qc.Configuration.Create permission.
     /// </summary>
     [Authorize("qc.Configuration.Create")]
-    public class IndexModel : qcPageModel
+    public partial class IndexModel : qcPageModel
     {
         [BindProperty]
         public CreateUpdateQCConfigurationDto QCConfigurationDto { get; set; }
@@ -59,6 +58,8 @@ namespace gardenor.lims.qc.Web.Pages.Configuration.CreateConfiguration
         {
             ConfiguredGlabProxy = configuredGlabProxy;
             SettingsTemplateAppService = settingsTemplateAppService;
+            // Starts with an empty DTO so the bound form fields render its default values.
+            QCConfigurationDto = new CreateUpdateQCConfigurationDto();
         }
 
         /// <summary>

@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Volo.Abp.Application.Dtos;
-using Volo.Abp.Content;
 using DDLsResult = gardenor.lims.qc.QC.DDLsResult;
 
 namespace gardenor.lims.qc.Web.Pages.Configuration.EditConfiguration

@@ -1,5 +1,4 @@
 using gardenor.lims.qc.GlabProxy;
-using gardenor.lims.qc.Permissions;
 using gardenor.lims.qc.QC.DDLsResult;
 using gardenor.lims.qc.QC.Info;
 using gardenor.lims.qc.QC.Level;
@@ -18,7 +17,7 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
     /// Creating a lot requires the qc.Info.Create permission.
     /// </summary>
     [Authorize("qc.Info.Create")]
-    public class IndexModel : qcPageModel
+    public partial class IndexModel : qcPageModel
     {
         public IConfiguredGlabProxy GlabProxyConfigured;
         [BindProperty]
@@ -31,10 +30,6 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
         /// </summary>
         [BindProperty]
         public List<SelectListItem> QCLevelList { get; set; } = new List<SelectListItem>();
-        public IndexModel(IConfiguredGlabProxy glabProxyConfigured)
-        {
-            GlabProxyConfigured = glabProxyConfigured;
-        }
         /// <summary>
         /// Only fills the dropdown sources; Info stays null until a post binds it.
         /// </summary>

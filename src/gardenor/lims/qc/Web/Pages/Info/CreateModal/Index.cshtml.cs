@@ -1,6 +1,5 @@
-using gardenor.lims.qc.ApiClient.GardenorQc;
-using gardenor.lims.qc.Dtos.GardenorQc;
-using gardenor.lims.qc.lookupmasters.HrmLookup;
+using gardenor.lims.qc.GlabProxy;
+using gardenor.lims.qc.QC.Info;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using System;
@@ -17,37 +16,19 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
     /// Backs the create-QC-info pop-up: GET fills the choice lists, and POST saves the bound Info
     /// and answers with JSON for the calling script.
     /// </summary>
-    public class IndexModel : qcPageModel
+    public partial class IndexModel : qcPageModel
     {
-        public List<SelectListItem> QCLevelList { get; set; }
-        public List<SelectListItem> ResultTypeEnumList { get; set; }
-        public List<SelectListItem> LabDepartmentsSelectList { get; set; }
-
         /// <summary>
         /// BindProperty binds on POST only, so GET renders the instance set in the constructor.
         /// </summary>
-        [BindProperty]
-        public CreateUpdateQCInfoDto Info { get; set; }
-        private readonly IQCInfosAppService _IQCApppService;
+        private readonly IQCInfoAppService _IQCApppService;
 
-        private readonly ILookUpMasterAppService _ILookUpMasterAppService;
-        public IndexModel(IQCInfosAppService IQCApppService, ILookUpMasterAppService lookUpMasterAppService)
+        public IndexModel(IQCInfoAppService IQCApppService, IConfiguredGlabProxy glabProxyConfigured)
         {
             _IQCApppService = IQCApppService;
-            _ILookUpMasterAppService = lookUpMasterAppService;
+            GlabProxyConfigured = glabProxyConfigured;
             Info = new CreateUpdateQCInfoDto();
 
-        }
-        public async Task OnGetAsync()
-        {
-            // Option values are ids as strings, so the dropdown posts back an id, not a name.
-            QCLevelList = lookupmasters.ListHelpers.GetList<qcLevelConfig>(nameof(lookupmasters.Masters.QcLevelConfig)).Select(qa => new SelectListItem { Text = qa.Name, Value = qa.Id.ToString() }).ToList();
-            ResultTypeEnumList = lookupmasters.ListHelpers.GetList<qcResultTypeEnum>(nameof(lookupmasters.Masters.QCResultTypes)).Select(qa => new SelectListItem { Text = qa.Name, Value = qa.Id.ToString() }).ToList();
-            LabDepartmentsSelectList = (await _ILookUpMasterAppService.GetLabDepartments()).Items.OrderBy(a => a.Name).Select(x => new SelectListItem { Value = x.Id.ToString(), Text = x.Name }).ToList();
-
-            // Result types are sorted by display text after projection, while levels keep lookup
-            // order.
-            ResultTypeEnumList = ResultTypeEnumList.OrderBy(r => r.Text).ToList();
         }
         public async Task<ActionResult> OnPostAsync()
         {

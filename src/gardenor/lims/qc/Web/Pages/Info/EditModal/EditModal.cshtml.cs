@@ -1,6 +1,5 @@
 using gardenor.lims.qc.EnumDto;
 using gardenor.lims.qc.GlabProxy;
-using gardenor.lims.qc.Permissions;
 using gardenor.lims.qc.QC.DDLsResult;
 using gardenor.lims.qc.QC.Info;
 using gardenor.lims.qc.QC.Level;

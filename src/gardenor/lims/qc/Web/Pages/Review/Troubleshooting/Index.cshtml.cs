@@ -6,11 +6,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using gardenor.lims.qc.Review;
-using gardenor.lims.shared;
-using gardenor.lims.shared.Web.Pages;
-using Volo.Abp.AspNetCore.Mvc.UI.Bootstrap.TagHelpers.Modal;
-using Volo.Abp.Data;
-using gardenor.lims.qc.Result.Repositories;
 using gardenor.lims.qc.Domain.Shared.Review;
 
 namespace gardenor.lims.qc.Web.Pages.Review.Troubleshooting

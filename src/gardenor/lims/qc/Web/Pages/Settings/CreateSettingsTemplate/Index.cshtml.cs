@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
+using gardenor.lims.qc.QC.SettingsTemplate;
 using gardenor.lims.qc.Settings;
 using Volo.Abp.Application.Dtos;
 
@@ -29,13 +30,13 @@ namespace gardenor.lims.qc.Web.Pages.Settings.CreateSettingsTemplate
         [BindProperty,
             ValidateOneOrMoreIsTrue(ErrorMessage = "Please select at least one value.")]
         public string? Rules { get; set; }
-        private readonly ISettingsAppService _settingsService;
+        private readonly IQCSettingsTemplateAppService _settingsService;
 
 
         [BindProperty]
         public SettingsTemplateDto SettingsTemplate { get; set; }
 
-        public IndexModel(ISettingsAppService settingsService)
+        public IndexModel(IQCSettingsTemplateAppService settingsService)
         {
             _settingsService = settingsService;
         }

@@ -1,0 +1,6 @@
+namespace gardenor.lims.qc.Utility
+{
+    public class PagerModel
+    {
+    }
+}
