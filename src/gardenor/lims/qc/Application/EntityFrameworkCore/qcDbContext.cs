@@ -24,6 +24,7 @@ namespace gardenor.lims.qc.EntityFrameworkCore
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {
             modelBuilder.Entity<QCLevel>().Property(x => x.Id).ValueGeneratedNever();
+            modelBuilder.Entity<QCConfiguration>().HasOne(x => x.QCSettingsTemplate).WithMany().OnDelete(DeleteBehavior.SetNull);
             modelBuilder.Entity<QCLevel>().HasData(
                 new QCLevel { Id = 1, Name = "Level 1", QCResultTypeId = (int)QCResultType.Quantitative },
                 new QCLevel { Id = 2, Name = "Level 2", QCResultTypeId = (int)QCResultType.Quantitative },
