@@ -31,11 +31,12 @@ namespace gardenor.lims.qc.Web.Pages.Settings
             _settingsTemplateAppService = settingsTemplateAppService;
             _configuration = configuration;
         }
-        public async Task OnGetAsync()
+        public async Task OnGetAsync(int currentPage = 1)
         {
             var filter = new QCSettingsTemplateGetListInput();
 
             filter.MaxResultCount = Convert.ToInt32(_configuration[$"{qcConsts.LocalizationSourceName}:qc_Settings_ResultCount"]);
+            filter.SkipCount = (currentPage - 1) * filter.MaxResultCount;
             Templates = await _settingsTemplateAppService.GetListAsync(filter);
 
             TotalPages = (int)Math.Ceiling((decimal)Templates.TotalCount / (decimal)filter.MaxResultCount);
@@ -43,6 +44,18 @@ namespace gardenor.lims.qc.Web.Pages.Settings
             this.CurrentPage = filter.SkipCount == 0 ? 1 : (filter.SkipCount / filter.MaxResultCount + 1);
 
             ManagePagesDisplay((int)TotalPages);
+        }
+
+        public async Task<IActionResult> OnPostMarkAsDefaultAsync(Guid id)
+        {
+            await _settingsTemplateAppService.MarkAsDefaultAsync(id).ConfigureAwait(false);
+            return NoContent();
+        }
+
+        public async Task<IActionResult> OnPostDeleteAsync(Guid id)
+        {
+            await _settingsTemplateAppService.DeleteAsync(id).ConfigureAwait(false);
+            return NoContent();
         }
 
 

@@ -41,8 +41,21 @@ namespace gardenor.lims.qc.Web.Pages.Settings.CreateSettingsTemplate
             _settingsService = settingsService;
         }
 
-        public void OnGet()
+        public async Task OnGet(Guid? id)
         {
+            if (id.HasValue)
+            {
+                var template = await _settingsService.GetAsync(id.Value).ConfigureAwait(false);
+                SettingsTemplate = new SettingsTemplateDto
+                {
+                    Id = template.Id,
+                    Name = template.Name,
+                    ActiveAnalyticalRunHours = template.ActiveAnalyticalRunHours,
+                    IsDefault = template.IsDefault,
+                    ActiveStatus = template.ActiveStatus,
+                    Rules = string.Join(",", template.QCSettingsTemplateRules.Where(x => x.RuleStatus != RuleStatusEnum.Inactive).Select(x => x.QCRuleId * 10 + (int)x.RuleStatus))
+                };
+            }
         }
         /// <summary>
         /// Razor Pages runs this for a POST with handler=Update; form fields bind into viewModel,
@@ -53,6 +66,7 @@ namespace gardenor.lims.qc.Web.Pages.Settings.CreateSettingsTemplate
 
             var SettingsTemplateDto = await _settingsService.UpdateSettingsTemplate(new SettingsTemplateDto
             {
+                Id = viewModel.Id,
                 Name = viewModel.Name,
                 ActiveAnalyticalRunHours = viewModel.ActiveAnalyticalRunHours,
                 IsDefault = viewModel.IsDefault,
