@@ -22,6 +22,10 @@ namespace gardenor.lims.qc.Web.Pages.Info
     public class IndexModel : qcPageModel
     {
         public IConfiguredGlabProxy GlabProxyConfigured;
+        private readonly IQCInfoAppService QCInfoAppService;
+        [BindProperty(SupportsGet = true)]
+        public int? LabDepartmentId { get; set; }
+        public IReadOnlyList<QCInfoDto> Infos { get; set; }
         public List<KeyValuePair<int,string>> LabDepartmentsList { get; set; }
         [BindProperty]
         public string TestsJson { get; set; }
@@ -34,9 +38,10 @@ namespace gardenor.lims.qc.Web.Pages.Info
         public List<SelectListItem> Tests { get; set; } = new List<SelectListItem>();
         [BindProperty]
         public List<SelectListItem> Instruments { get; set; } = new List<SelectListItem>();
-        public IndexModel(IConfiguredGlabProxy glabProxyConfigured)
+        public IndexModel(IConfiguredGlabProxy glabProxyConfigured, IQCInfoAppService qCInfoAppService)
         {
             GlabProxyConfigured = glabProxyConfigured;
+            QCInfoAppService = qCInfoAppService;
         }
         /// <summary>
         /// Makes three lab system calls in sequence; any failure or unparsable response aborts the
@@ -49,6 +54,7 @@ namespace gardenor.lims.qc.Web.Pages.Info
             // items; a missing Data or a null response throws on the Select below.
             LabDepartmentsList = JsonConvert.DeserializeObject<GlabDDLResultDto>(labDepartmentsResult).Data;
             LabDepartmentsSelectList = LabDepartmentsList.Select(x => new SelectListItem(x.Value, x.Key.ToString())).ToList();
+            Infos = (await QCInfoAppService.GetListAsync(new QCInfoGetListInput { LabDepartmentId = LabDepartmentId, MaxResultCount = 1000 }).ConfigureAwait(false)).Items;
 
             string testsResult = await GlabProxyConfigured.GetTestsAsync().ConfigureAwait(false);
             var Testslist = JsonConvert.DeserializeObject<GlabDDLResultDto>(testsResult, settings).Data;

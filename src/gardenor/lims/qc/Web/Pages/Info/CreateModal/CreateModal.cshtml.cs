@@ -53,5 +53,7 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
 
             }
         }
+
+        public async Task<IActionResult> OnGetLevelsAsync(int id) => new JsonResult(await QCLevelAppService.GetQcLevelByResultTypeIdAsync(id).ConfigureAwait(false));
     }
 }

@@ -1,5 +1,6 @@
 using gardenor.lims.qc.GlabProxy;
 using gardenor.lims.qc.QC.Info;
+using gardenor.lims.qc.QC.Level;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using System;
@@ -22,10 +23,12 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
         /// BindProperty binds on POST only, so GET renders the instance set in the constructor.
         /// </summary>
         private readonly IQCInfoAppService _IQCApppService;
+        private readonly IQCLevelAppService QCLevelAppService;
 
-        public IndexModel(IQCInfoAppService IQCApppService, IConfiguredGlabProxy glabProxyConfigured)
+        public IndexModel(IQCInfoAppService IQCApppService, IConfiguredGlabProxy glabProxyConfigured, IQCLevelAppService qCLevelAppService)
         {
             _IQCApppService = IQCApppService;
+            QCLevelAppService = qCLevelAppService;
             GlabProxyConfigured = glabProxyConfigured;
             Info = new CreateUpdateQCInfoDto();
 

@@ -91,5 +91,17 @@ namespace gardenor.lims.qc.Web.Pages.Info.EditModal
 
             }).ToList();
         }
+
+        public async Task<IActionResult> OnGetLevelsAsync(int id) => new JsonResult(await QCLevelAppService.GetQcLevelByResultTypeIdAsync(id).ConfigureAwait(false));
+
+        public async Task<ActionResult> OnPostAsync()
+        {
+            if (ModelState.IsValid)
+            {
+                await QCInfoAppService.UpdateAsync(Id, Info).ConfigureAwait(false);
+                return new OkObjectResult(new { showModal = false, success = true, message = L["Info:SaveSuccess"].Value, id = Id });
+            }
+            return Page();
+        }
     }
 }

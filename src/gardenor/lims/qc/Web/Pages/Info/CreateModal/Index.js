@@ -1,0 +1,1 @@
+qcInfoForm($('#createForm'), '/Info/CreateModal/Index', $('#ResultTypeEnumList')).trigger('change');
