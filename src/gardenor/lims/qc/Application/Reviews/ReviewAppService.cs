@@ -28,5 +28,37 @@ namespace gardenor.lims.qc.Reviews
             var tests = JsonConvert.DeserializeObject<GlabDDLResultDto>(await GlabProxy.GetTestsAsync().ConfigureAwait(false)).Data;
             return new ListResultDto<ReviewTestDto>(tests.Select(x => new ReviewTestDto { TestDefSiteId = x.Key, TestName = x.Value }).ToList());
         }
+
+        /// <summary>
+        /// The numeric results matching the filters, oldest first; lotNumber holds comma-separated lots.
+        /// </summary>
+        public async Task<List<ReviewResultDto>> GetResultsAsync(DateTime? timeFrom, DateTime? timeTo, List<int> instrumentIds, int? testId, string lotNumber, List<int> levelIds)
+        {
+            var query = DbContext.QCResults.Where(x => x.Result != null);
+            if (timeFrom != null) query = query.Where(x => x.ResultDate >= timeFrom);
+            if (timeTo != null) query = query.Where(x => x.ResultDate <= timeTo);
+            if (instrumentIds?.Count > 0) query = query.Where(x => instrumentIds.Contains(x.InstrumentId));
+            if (testId != null) query = query.Where(x => x.TestId == testId);
+            var lots = lotNumber?.Split(',', StringSplitOptions.RemoveEmptyEntries);
+            if (lots?.Length > 0) query = query.Where(x => lots.Contains(x.QCConfiguration.QCInfo.QCLotNumber));
+            if (levelIds?.Count > 0) query = query.Where(x => levelIds.Contains(x.QCConfiguration.QCInfo.QCLevelId));
+            var tests = (await GetTestsAsync().ConfigureAwait(false)).Items.ToDictionary(x => x.TestDefSiteId, x => x.TestName);
+            var instruments = JsonConvert.DeserializeObject<GlabDDLResultDto>(await GlabProxy.GetInstrumentsAsync().ConfigureAwait(false)).Data.ToDictionary(x => x.Key, x => x.Value);
+            return await query.OrderBy(x => x.ResultDate).Select(x => new ReviewResultDto
+            {
+                QCConfigurationId = x.QCConfigurationId,
+                InstrumentId = x.InstrumentId,
+                ResultDate = x.ResultDate,
+                Result = x.Result,
+                LevelName = x.QCConfiguration.QCInfo.QCLevel.Name,
+                LotNumber = x.QCConfiguration.QCInfo.QCLotNumber,
+                TestName = tests.GetValueOrDefault(x.TestId),
+                InstrumentName = instruments.GetValueOrDefault(x.InstrumentId),
+                Mean = x.QCConfiguration.IndividualConfigurations.Where(r => r.InstrumentId == x.InstrumentId).Select(r => r.AssignedMean).FirstOrDefault(),
+                SD = x.QCConfiguration.IndividualConfigurations.Where(r => r.InstrumentId == x.InstrumentId).Select(r => r.AssignedSD).FirstOrDefault(),
+                RejectedRules = x.RejectedRules,
+                WarningRules = x.WarningRules
+            }).ToListAsync().ConfigureAwait(false);
+        }
     }
 }

@@ -88,6 +88,11 @@ namespace gardenor.lims.qc.Web.Pages.Review
             };
         }
 
+        public async Task<IActionResult> OnPostAsync()
+        {
+            return new JsonResult(await _reviewAppService.GetResultsAsync(TimeFrom, TimeTo, InstrumentIds, TestId, LotNumber, LevelIds).ConfigureAwait(false));
+        }
+
         private string GetLevelName(QCSampleType levelType)
         {
             return levelType switch
