@@ -5,6 +5,7 @@ using gardenor.lims.qc.Results;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using System.Text.RegularExpressions;
 
 namespace gardenor.lims.qc.Tests
 {
@@ -84,5 +85,36 @@ namespace gardenor.lims.qc.Tests
             Assert.Equal(new[] { 112d, 103, 117, 99 }, await Values(("LotNumber", "RV2-A")));
         }
 
+        [Fact]
+        public async Task A_troubleshooting_note_is_stored_and_the_next_rejected_result_follows()
+        {
+            using (var scope = App.Services.CreateScope())
+            {
+                await scope.ServiceProvider.GetRequiredService<qcDbContext>().QCResults.Where(x => x.TroubleshootingNote == null).ExecuteUpdateAsync(s => s.SetProperty(x => x.TroubleshootingNote, "-"));
+            }
+            await SeedAsync("RV3", new DateTime(1990, 1, 1), "2-2s");
+            await SeedAsync("RV4", new DateTime(1990, 1, 2), "R-4s");
+            var client = await App.SignInAsync("admin");
+            Assert.Contains("id=\"btnTroubleshooting\"", await client.GetStringAsync("/Review/Index"));
+
+            async Task<Guid> NoteAsync(string lot, string rules, string note)
+            {
+                var modal = await client.GetStringAsync("/Review/Troubleshooting/Index");
+                Assert.All(new[] { lot, rules, "1-2s", "Glucose", "Cobas c311", "117" }, x => Assert.Contains($"value=\"{x}\"", modal));
+                var id = Regex.Match(modal, "name=\"Result.Id\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+                var saved = await client.PostAsync("/Review/Troubleshooting/Index", new FormUrlEncodedContent(new Dictionary<string, string> { ["Result.Id"] = id, ["Result.TroubleshootingNote"] = note }));
+                Assert.Contains("Troubleshooting note saved.", await saved.Content.ReadAsStringAsync());
+                return Guid.Parse(id);
+            }
+
+            var first = await NoteAsync("RV3-A", "2-2s", "Recalibrated");
+            using (var scope = App.Services.CreateScope())
+            {
+                Assert.Equal("Recalibrated", (await scope.ServiceProvider.GetRequiredService<qcDbContext>().QCResults.FindAsync(first)).TroubleshootingNote);
+            }
+            await NoteAsync("RV4-A", "R-4s", "Reagent changed");
+            Assert.Contains("Nothing to troubleshoot.", await client.GetStringAsync("/Review/Troubleshooting/Index"));
+            Assert.DoesNotContain("id=\"btnTroubleshooting\"", await client.GetStringAsync("/Review/Index"));
+        }
     }
 }

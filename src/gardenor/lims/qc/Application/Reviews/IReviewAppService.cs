@@ -8,6 +8,7 @@ namespace gardenor.lims.qc.Reviews
         Task<List<string>> QCGetLots();
         Task<ListResultDto<ReviewTestDto>> GetTestsAsync();
         Task<List<ReviewResultDto>> GetResultsAsync(DateTime? timeFrom, DateTime? timeTo, List<int> instrumentIds, int? testId, string lotNumber, List<int> levelIds);
+        Task AddTroubleshootingNoteAsync(Guid resultId, string note);
     }
 
     public class ReviewTestDto

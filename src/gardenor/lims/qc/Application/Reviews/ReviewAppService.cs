@@ -60,5 +60,10 @@ namespace gardenor.lims.qc.Reviews
                 WarningRules = x.WarningRules
             }).ToListAsync().ConfigureAwait(false);
         }
+
+        public Task AddTroubleshootingNoteAsync(Guid resultId, string note)
+        {
+            return DbContext.QCResults.Where(x => x.Id == resultId).ExecuteUpdateAsync(s => s.SetProperty(x => x.TroubleshootingNote, note));
+        }
     }
 }

@@ -32,6 +32,7 @@ namespace gardenor.lims.qc.Web.Pages.Review
         [BindProperty] public List<int> InstrumentIds { get; set; }
         [BindProperty] public DateTime? TimeFrom { get; set; }
         [BindProperty] public DateTime? TimeTo { get; set; }
+        public bool HasFailedResult { get; set; }
 
         public IndexModel(IReviewAppService reviewAppService, IOrganizationUnitAppService organizationUnitAppService)
         {
@@ -86,6 +87,7 @@ namespace gardenor.lims.qc.Web.Pages.Review
                     Value = ((int)QCSampleType.Level3).ToString()
                 }
             };
+            HasFailedResult = await controlRuleManager.GetFailedQCResultForTroubleshooting(LabLocationId).ConfigureAwait(false) != null;
         }
 
         public async Task<IActionResult> OnPostAsync()

@@ -73,4 +73,8 @@ $(function () {
         $('.search-filter').val('');
         clearCharts();
     });
+
+    $('#btnTroubleshooting').on('click', function () {
+        qcOpenModal('/Review/Troubleshooting/Index');
+    });
 });
