@@ -70,7 +70,7 @@ $(function () {
     });
 
     $('#btnClear').on('click', function () {
-        $('.search-filter').val('');
+        $('.search-filter, #date-time-range').val('');
         clearCharts();
     });
 
