@@ -32,6 +32,7 @@ namespace gardenor.lims.qc.Web.Pages.Review
         [BindProperty] public List<int> InstrumentIds { get; set; }
         [BindProperty] public DateTime? TimeFrom { get; set; }
         [BindProperty] public DateTime? TimeTo { get; set; }
+        public bool HasFailedResult { get; set; }
 
         public IndexModel(IReviewAppService reviewAppService, IOrganizationUnitAppService organizationUnitAppService)
         {
@@ -86,6 +87,12 @@ namespace gardenor.lims.qc.Web.Pages.Review
                     Value = ((int)QCSampleType.Level3).ToString()
                 }
             };
+            HasFailedResult = await controlRuleManager.GetFailedQCResultForTroubleshooting(LabLocationId).ConfigureAwait(false) != null;
+        }
+
+        public async Task<IActionResult> OnPostAsync()
+        {
+            return new JsonResult(await _reviewAppService.GetResultsAsync(TimeFrom, TimeTo, InstrumentIds, TestId, LotNumber, LevelIds).ConfigureAwait(false));
         }
 
         private string GetLevelName(QCSampleType levelType)
