@@ -1,6 +1,9 @@
 using gardenor.lims.qc.EntityFrameworkCore;
+using gardenor.lims.qc.GlabProxy;
+using gardenor.lims.qc.QC.DDLsResult;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
+using Newtonsoft.Json;
 using qc.QC.Configuration.TestConfiguration.Dto;
 
 namespace gardenor.lims.qc.QC.Configuration
@@ -9,11 +12,13 @@ namespace gardenor.lims.qc.QC.Configuration
     {
         private readonly qcDbContext DbContext;
         private readonly IHttpContextAccessor HttpContextAccessor;
+        private readonly IConfiguredGlabProxy GlabProxy;
 
-        public QCConfigurationAppService(qcDbContext dbContext, IHttpContextAccessor httpContextAccessor)
+        public QCConfigurationAppService(qcDbContext dbContext, IHttpContextAccessor httpContextAccessor, IConfiguredGlabProxy glabProxy)
         {
             DbContext = dbContext;
             HttpContextAccessor = httpContextAccessor;
+            GlabProxy = glabProxy;
         }
 
         public async Task<List<QCConfigurationDto>> GetListAsync()
@@ -59,7 +64,9 @@ namespace gardenor.lims.qc.QC.Configuration
                 Active = input.Active
             });
             DbContext.QCConfigurations.Add(configuration);
-            AddLog(configuration.Id, $"Created: test {input.TestId}, instrument {input.InstrumentId}, mean {input.AssignedMean}, SD {input.AssignedSD}, active {input.Active}");
+            var test = await NamesAsync(GlabProxy.GetTestsAsync()).ConfigureAwait(false);
+            var instrument = await NamesAsync(GlabProxy.GetInstrumentsAsync()).ConfigureAwait(false);
+            AddLog(configuration.Id, $"Created: test {test(input.TestId)}, instrument {instrument(input.InstrumentId)}, mean {input.AssignedMean}, SD {input.AssignedSD}, active {input.Active}");
             await DbContext.SaveChangesAsync().ConfigureAwait(false);
             return configuration.Id;
         }
@@ -85,10 +92,13 @@ namespace gardenor.lims.qc.QC.Configuration
         public async Task UpdateAsync(Guid id, CreateUpdateQCConfigurationDto input)
         {
             var configuration = await DbContext.QCConfigurations.Include(x => x.IndividualConfigurations).FirstAsync(x => x.Id == id).ConfigureAwait(false);
+            var test = await NamesAsync(GlabProxy.GetTestsAsync()).ConfigureAwait(false);
+            var instrument = await NamesAsync(GlabProxy.GetInstrumentsAsync()).ConfigureAwait(false);
+            var templates = await DbContext.QCSettingsTemplates.ToListAsync().ConfigureAwait(false);
             var changes = new List<string>();
             Change(changes, "name", configuration.Name, input.Name, x => configuration.Name = x);
-            Change(changes, "test", configuration.TestId, input.TestId, x => configuration.TestId = x);
-            Change(changes, "settings template", configuration.QCSettingsTemplateId, input.QCSettingsTemplateId, x => configuration.QCSettingsTemplateId = x);
+            Change(changes, "test", configuration.TestId, input.TestId, x => configuration.TestId = x, test);
+            Change(changes, "settings template", configuration.QCSettingsTemplateId, input.QCSettingsTemplateId, x => configuration.QCSettingsTemplateId = x, x => templates.FirstOrDefault(t => t.Id == x)?.Name);
             foreach (var row in input.IndividualConfigurations ?? new List<TestConfigurationDto>())
             {
                 var individual = configuration.IndividualConfigurations.FirstOrDefault(x => x.Id == row.Id);
@@ -103,11 +113,11 @@ namespace gardenor.lims.qc.QC.Configuration
                         AssignedSD = row.AssignedSD,
                         Active = row.Active
                     });
-                    changes.Add($"instrument {row.InstrumentId} added: mean {row.AssignedMean}, SD {row.AssignedSD}, active {row.Active}");
+                    changes.Add($"instrument {instrument(row.InstrumentId)} added: mean {row.AssignedMean}, SD {row.AssignedSD}, active {row.Active}");
                     continue;
                 }
-                var prefix = $"instrument {individual.InstrumentId} ";
-                Change(changes, prefix + "instrument", individual.InstrumentId, row.InstrumentId, x => individual.InstrumentId = x);
+                var prefix = $"instrument {instrument(individual.InstrumentId)} ";
+                Change(changes, prefix + "instrument", individual.InstrumentId, row.InstrumentId, x => individual.InstrumentId = x, instrument);
                 Change(changes, prefix + "mean", individual.AssignedMean, row.AssignedMean, x => individual.AssignedMean = x);
                 Change(changes, prefix + "SD", individual.AssignedSD, row.AssignedSD, x => individual.AssignedSD = x);
                 Change(changes, prefix + "active", individual.Active, row.Active, x => individual.Active = x);
@@ -125,13 +135,23 @@ namespace gardenor.lims.qc.QC.Configuration
                 .Select(x => new QCConfigurationLogDto { CreationTime = x.CreationTime, UserName = x.UserName, Changes = x.Changes }).ToListAsync();
         }
 
-        private static void Change<T>(List<string> changes, string name, T oldValue, T newValue, Action<T> set)
+        private static void Change<T>(List<string> changes, string name, T oldValue, T newValue, Action<T> set, Func<T, string> text = null)
         {
             if (!EqualityComparer<T>.Default.Equals(oldValue, newValue))
             {
-                changes.Add($"{name} {oldValue} -> {newValue}");
+                text ??= x => $"{x}";
+                changes.Add($"{name} {text(oldValue)} -> {text(newValue)}");
                 set(newValue);
             }
+        }
+
+        /// <summary>
+        /// The lab-system names of a list, for the log texts.
+        /// </summary>
+        private static async Task<Func<int, string>> NamesAsync(Task<string> list)
+        {
+            var names = JsonConvert.DeserializeObject<GlabDDLResultDto>(await list.ConfigureAwait(false)).Data.ToDictionary(x => x.Key, x => x.Value);
+            return id => names.GetValueOrDefault(id);
         }
 
         private void AddLog(Guid configurationId, string changes)

@@ -1,4 +1,5 @@
 using gardenor.lims.qc.GlabProxy;
+using gardenor.lims.qc.QC.Configuration;
 using gardenor.lims.qc.QC.DDLsResult;
 using gardenor.lims.qc.QC.Info;
 using gardenor.lims.qc.QC.SettingsTemplate;
@@ -23,6 +24,8 @@ namespace gardenor.lims.qc.Web.Pages.Configuration
         IConfiguredGlabProxy ConfiguredGlabProxy;
         readonly IQCInfoAppService QCInfoAppService;
         IQCSettingsTemplateAppService SettingsTemplateAppService;
+        readonly IQCConfigurationAppService QCConfigurationAppService;
+        public List<QCConfigurationDto> Configurations { get; set; }
         [BindProperty]
         public string TestsJson { get; set; }
         [BindProperty]
@@ -39,11 +42,12 @@ namespace gardenor.lims.qc.Web.Pages.Configuration
         [BindProperty]
         public List<SelectListItem> Instruments { get; set; } = new List<SelectListItem>();
         public List<SelectListItem> SettingTemplates { get; set; } = new List<SelectListItem>();
-        public IndexModel(IConfiguredGlabProxy configuredGlabProxy, IQCInfoAppService qCInfoAppService, IQCSettingsTemplateAppService settingsTemplateAppService)
+        public IndexModel(IConfiguredGlabProxy configuredGlabProxy, IQCInfoAppService qCInfoAppService, IQCSettingsTemplateAppService settingsTemplateAppService, IQCConfigurationAppService qCConfigurationAppService)
         {
             ConfiguredGlabProxy = configuredGlabProxy;
             QCInfoAppService = qCInfoAppService;
             SettingsTemplateAppService = settingsTemplateAppService;
+            QCConfigurationAppService = qCConfigurationAppService;
         }
         /// <summary>
         /// Five sequential remote calls; any failure or null Data aborts the page.
@@ -83,6 +87,7 @@ namespace gardenor.lims.qc.Web.Pages.Configuration
                 Text = x.Name,
                 Value = x.Id.ToString()
             }).ToList();
+            Configurations = await QCConfigurationAppService.GetListAsync().ConfigureAwait(false);
 
         }
     }

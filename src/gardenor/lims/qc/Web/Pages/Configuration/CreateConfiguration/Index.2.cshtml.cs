@@ -1,5 +1,6 @@
 using gardenor.lims.qc.GlabProxy;
 using gardenor.lims.qc.QC.Configuration;
+using gardenor.lims.qc.QC.Info;
 using gardenor.lims.qc.QC.SettingsTemplate;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -54,10 +55,12 @@ namespace gardenor.lims.qc.Web.Pages.Configuration.CreateConfiguration
         public List<SelectListItem> Instruments { get; set; } = new List<SelectListItem>();
         private IConfiguredGlabProxy ConfiguredGlabProxy;
         private IQCSettingsTemplateAppService SettingsTemplateAppService;
-        public IndexModel(IConfiguredGlabProxy configuredGlabProxy, IQCSettingsTemplateAppService settingsTemplateAppService)
+        public IndexModel(IConfiguredGlabProxy configuredGlabProxy, IQCSettingsTemplateAppService settingsTemplateAppService, IQCInfoAppService qCInfoAppService, IQCConfigurationAppService qCConfigurationAppService)
         {
             ConfiguredGlabProxy = configuredGlabProxy;
             SettingsTemplateAppService = settingsTemplateAppService;
+            QCInfoAppService = qCInfoAppService;
+            QCConfigurationAppService = qCConfigurationAppService;
             // Starts with an empty DTO so the bound form fields render its default values.
             QCConfigurationDto = new CreateUpdateQCConfigurationDto();
         }

@@ -113,5 +113,14 @@ namespace gardenor.lims.qc.Web.Pages.Configuration.EditConfiguration
             SettingTemplates = settingsTemplate.Items.Select(x => new SelectListItem { Text = x.Name, Value = x.Id.ToString(), Selected = ConfigurationDto.QCSettingsTemplateId == x.Id }).ToList();
 
         }
+
+        /// <summary>
+        /// Stores name, test, template and the instrument rows, then returns to the list.
+        /// </summary>
+        public async Task<IActionResult> OnPostAsync()
+        {
+            await QCConfigurationAppService.UpdateAsync(Id, ConfigurationDto).ConfigureAwait(false);
+            return RedirectToPage("/Configuration/Index");
+        }
     }
 }
