@@ -36,9 +36,6 @@ namespace gardenor.lims.qc.Tests
 
         private static StringContent Form(string fields) => new StringContent(fields, null, "application/x-www-form-urlencoded");
 
-        /// <summary>
-        /// Posts the create modal's form as its script does.
-        /// </summary>
         private static Task<HttpResponseMessage> CreateAsync(HttpClient client, string info, Guid template)
         {
             var dto = "&QCConfigurationDto";
@@ -99,7 +96,7 @@ namespace gardenor.lims.qc.Tests
 
             var html = await (await CreateAsync(await App.SignInAsync("admin"), "", template)).Content.ReadAsStringAsync();
 
-            Assert.Contains("QCInfoId\" data-valmsg-replace=\"false\">Select a QC lot number<", html);
+            Assert.Contains("field-validation-error\" data-valmsg-for=\"QCConfigurationDto.QCInfoId\" data-valmsg-replace=\"false\">Select a QC lot number<", html);
             Assert.Equal(count, Db(db => db.QCConfigurations.Count()));
         }
 

@@ -27,7 +27,7 @@
                 return;
             }
             $($.parseHTML(result)).find('[data-valmsg-for]').each(function () {
-                $form.find('[data-valmsg-for="' + $(this).attr('data-valmsg-for') + '"]').text($(this).text());
+                $form.find('[data-valmsg-for="' + $(this).attr('data-valmsg-for') + '"]').replaceWith(this);
             });
         });
     });
