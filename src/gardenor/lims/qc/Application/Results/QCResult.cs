@@ -15,6 +15,7 @@ namespace gardenor.lims.qc.Results
         public double? Result { get; set; }
         public string TextResult { get; set; }
         public DateTime ResultDate { get; set; }
+        public DateTime CreationTime { get; set; }
         public string Flags { get; set; }
         public int LabLocationId { get; set; }
         public string RejectedRules { get; set; }

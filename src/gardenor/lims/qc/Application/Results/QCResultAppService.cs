@@ -37,6 +37,7 @@ namespace gardenor.lims.qc.Results
                 Result = input.Result,
                 TextResult = input.TextResult,
                 ResultDate = input.ResultDate.Value,
+                CreationTime = DateTime.Now,
                 Flags = input.Flags,
                 LabLocationId = labLocationId
             };

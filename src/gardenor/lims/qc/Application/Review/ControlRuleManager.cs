@@ -48,7 +48,7 @@ namespace gardenor.lims.qc.Review
             var earlier = await DbContext.QCResults
                 .Where(x => x.QCConfigurationId == configuration.Id && x.InstrumentId == result.InstrumentId && x.Result != null
                     && x.ResultDate >= from && x.ResultDate <= result.ResultDate)
-                .OrderByDescending(x => x.ResultDate).Select(x => x.Result.Value).ToListAsync().ConfigureAwait(false);
+                .OrderByDescending(x => x.ResultDate).ThenByDescending(x => x.CreationTime).Select(x => x.Result.Value).ToListAsync().ConfigureAwait(false);
             var scores = earlier.Prepend(result.Result.Value).Select(x => (x - row.AssignedMean) / row.AssignedSD).ToList();
             var violated = template.QCSettingsTemplateRules.Where(x => x.RuleStatus != RuleStatusEnum.Inactive && IsViolated((RuleEnum)x.QCRuleId, scores))
                 .OrderBy(x => x.QCRuleId).ToList();
