@@ -84,7 +84,7 @@ namespace gardenor.lims.qc.Review
                 .Include(x => x.QCConfiguration).ThenInclude(x => x.QCInfo).ThenInclude(x => x.QCLevel)
                 .Where(x => x.LabLocationId == labLocationId && x.RejectedRules != null && x.RejectedRules != ""
                     && (x.TroubleshootingNote == null || x.TroubleshootingNote == ""))
-                .OrderBy(x => x.ResultDate).FirstOrDefaultAsync().ConfigureAwait(false);
+                .OrderBy(x => x.ResultDate).ThenBy(x => x.CreationTime).FirstOrDefaultAsync().ConfigureAwait(false);
             if (result == null)
             {
                 return null;
