@@ -1,6 +1,5 @@
 using gardenor.lims.qc.Domain.Shared.Review;
 using gardenor.lims.qc.EntityFrameworkCore;
-using gardenor.lims.qc.EnumDto;
 using gardenor.lims.qc.GlabProxy;
 using gardenor.lims.qc.QC.DDLsResult;
 using gardenor.lims.qc.Localization;
@@ -8,7 +7,6 @@ using gardenor.lims.qc.QC.Info;
 using gardenor.lims.qc.Results;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
-using Newtonsoft.Json;
 
 namespace gardenor.lims.qc.Review
 {
@@ -89,9 +87,8 @@ namespace gardenor.lims.qc.Review
             {
                 return null;
             }
-            var tests = JsonConvert.DeserializeObject<GlabDDLResultDto>(await GlabProxy.GetTestsAsync().ConfigureAwait(false)).Data;
-            var instruments = JsonConvert.DeserializeObject<GlabDDLResultDto>(await GlabProxy.GetInstrumentsAsync().ConfigureAwait(false)).Data;
-            var info = result.QCConfiguration.QCInfo;
+            var test = await GlabDDLResultDto.NamesAsync(GlabProxy.GetTestsAsync()).ConfigureAwait(false);
+            var instrument = await GlabDDLResultDto.NamesAsync(GlabProxy.GetInstrumentsAsync()).ConfigureAwait(false);
             return new qcTroubleshootingNoteDTO
             {
                 Id = result.Id,
@@ -99,22 +96,13 @@ namespace gardenor.lims.qc.Review
                 Result = result.Result,
                 RejectedRules = result.RejectedRules,
                 WarningRules = result.WarningRules,
-                QCConfiguration = new qcTroubleshootingConfigurationDTO
-                {
-                    QCInfo = new QCInfoDto
-                    {
-                        Id = info.Id,
-                        Name = info.Name,
-                        QCLotNumber = info.QCLotNumber,
-                        QCLevel = new QCLevelEnumDto { Id = info.QCLevel.Id, Name = info.QCLevel.Name, QCResultTypeId = info.QCLevel.QCResultTypeId }
-                    }
-                },
+                QCConfiguration = new qcTroubleshootingConfigurationDTO { QCInfo = QCInfoAppService.MapToDto(result.QCConfiguration.QCInfo) },
                 QcResult = new qcTroubleshootingResultDTO
                 {
                     TestResult = new qcTestResultDTO
                     {
-                        Test = new qcNameDTO { Name = tests.FirstOrDefault(x => x.Key == result.TestId).Value },
-                        Device = new qcNameDTO { Name = instruments.FirstOrDefault(x => x.Key == result.InstrumentId).Value }
+                        Test = new qcNameDTO { Name = test.GetValueOrDefault(result.TestId) },
+                        Device = new qcNameDTO { Name = instrument.GetValueOrDefault(result.InstrumentId) }
                     }
                 }
             };

@@ -42,8 +42,8 @@ namespace gardenor.lims.qc.Reviews
             var lots = lotNumber?.Split(',', StringSplitOptions.RemoveEmptyEntries);
             if (lots?.Length > 0) query = query.Where(x => lots.Contains(x.QCConfiguration.QCInfo.QCLotNumber));
             if (levelIds?.Count > 0) query = query.Where(x => levelIds.Contains(x.QCConfiguration.QCInfo.QCLevelId));
-            var tests = (await GetTestsAsync().ConfigureAwait(false)).Items.ToDictionary(x => x.TestDefSiteId, x => x.TestName);
-            var instruments = JsonConvert.DeserializeObject<GlabDDLResultDto>(await GlabProxy.GetInstrumentsAsync().ConfigureAwait(false)).Data.ToDictionary(x => x.Key, x => x.Value);
+            var test = await GlabDDLResultDto.NamesAsync(GlabProxy.GetTestsAsync()).ConfigureAwait(false);
+            var instrument = await GlabDDLResultDto.NamesAsync(GlabProxy.GetInstrumentsAsync()).ConfigureAwait(false);
             return await query.OrderBy(x => x.ResultDate).Select(x => new ReviewResultDto
             {
                 QCConfigurationId = x.QCConfigurationId,
@@ -52,8 +52,8 @@ namespace gardenor.lims.qc.Reviews
                 Result = x.Result,
                 LevelName = x.QCConfiguration.QCInfo.QCLevel.Name,
                 LotNumber = x.QCConfiguration.QCInfo.QCLotNumber,
-                TestName = tests.GetValueOrDefault(x.TestId),
-                InstrumentName = instruments.GetValueOrDefault(x.InstrumentId),
+                TestName = test.GetValueOrDefault(x.TestId),
+                InstrumentName = instrument.GetValueOrDefault(x.InstrumentId),
                 Mean = x.QCConfiguration.IndividualConfigurations.Where(r => r.InstrumentId == x.InstrumentId).Select(r => r.AssignedMean).FirstOrDefault(),
                 SD = x.QCConfiguration.IndividualConfigurations.Where(r => r.InstrumentId == x.InstrumentId).Select(r => r.AssignedSD).FirstOrDefault(),
                 RejectedRules = x.RejectedRules,

@@ -3,7 +3,6 @@ using gardenor.lims.qc.GlabProxy;
 using gardenor.lims.qc.QC.DDLsResult;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
-using Newtonsoft.Json;
 using qc.QC.Configuration.TestConfiguration.Dto;
 
 namespace gardenor.lims.qc.QC.Configuration
@@ -64,9 +63,9 @@ namespace gardenor.lims.qc.QC.Configuration
                 Active = input.Active
             });
             DbContext.QCConfigurations.Add(configuration);
-            var test = await NamesAsync(GlabProxy.GetTestsAsync()).ConfigureAwait(false);
-            var instrument = await NamesAsync(GlabProxy.GetInstrumentsAsync()).ConfigureAwait(false);
-            AddLog(configuration.Id, $"Created: test {test(input.TestId)}, instrument {instrument(input.InstrumentId)}, mean {input.AssignedMean}, SD {input.AssignedSD}, active {input.Active}");
+            var test = await GlabDDLResultDto.NamesAsync(GlabProxy.GetTestsAsync()).ConfigureAwait(false);
+            var instrument = await GlabDDLResultDto.NamesAsync(GlabProxy.GetInstrumentsAsync()).ConfigureAwait(false);
+            AddLog(configuration.Id, $"Created: test {test.GetValueOrDefault(input.TestId)}, instrument {instrument.GetValueOrDefault(input.InstrumentId)}, mean {input.AssignedMean}, SD {input.AssignedSD}, active {input.Active}");
             await DbContext.SaveChangesAsync().ConfigureAwait(false);
             return configuration.Id;
         }
@@ -92,12 +91,12 @@ namespace gardenor.lims.qc.QC.Configuration
         public async Task UpdateAsync(Guid id, CreateUpdateQCConfigurationDto input)
         {
             var configuration = await DbContext.QCConfigurations.Include(x => x.IndividualConfigurations).FirstAsync(x => x.Id == id).ConfigureAwait(false);
-            var test = await NamesAsync(GlabProxy.GetTestsAsync()).ConfigureAwait(false);
-            var instrument = await NamesAsync(GlabProxy.GetInstrumentsAsync()).ConfigureAwait(false);
+            var test = await GlabDDLResultDto.NamesAsync(GlabProxy.GetTestsAsync()).ConfigureAwait(false);
+            var instrument = await GlabDDLResultDto.NamesAsync(GlabProxy.GetInstrumentsAsync()).ConfigureAwait(false);
             var templates = await DbContext.QCSettingsTemplates.ToListAsync().ConfigureAwait(false);
             var changes = new List<string>();
             Change(changes, "name", configuration.Name, input.Name, x => configuration.Name = x);
-            Change(changes, "test", configuration.TestId, input.TestId, x => configuration.TestId = x, test);
+            Change(changes, "test", configuration.TestId, input.TestId, x => configuration.TestId = x, x => test.GetValueOrDefault(x));
             Change(changes, "settings template", configuration.QCSettingsTemplateId, input.QCSettingsTemplateId, x => configuration.QCSettingsTemplateId = x, x => templates.FirstOrDefault(t => t.Id == x)?.Name);
             foreach (var row in input.IndividualConfigurations ?? new List<TestConfigurationDto>())
             {
@@ -113,11 +112,11 @@ namespace gardenor.lims.qc.QC.Configuration
                         AssignedSD = row.AssignedSD,
                         Active = row.Active
                     });
-                    changes.Add($"instrument {instrument(row.InstrumentId)} added: mean {row.AssignedMean}, SD {row.AssignedSD}, active {row.Active}");
+                    changes.Add($"instrument {instrument.GetValueOrDefault(row.InstrumentId)} added: mean {row.AssignedMean}, SD {row.AssignedSD}, active {row.Active}");
                     continue;
                 }
-                var prefix = $"instrument {instrument(individual.InstrumentId)} ";
-                Change(changes, prefix + "instrument", individual.InstrumentId, row.InstrumentId, x => individual.InstrumentId = x, instrument);
+                var prefix = $"instrument {instrument.GetValueOrDefault(individual.InstrumentId)} ";
+                Change(changes, prefix + "instrument", individual.InstrumentId, row.InstrumentId, x => individual.InstrumentId = x, x => instrument.GetValueOrDefault(x));
                 Change(changes, prefix + "mean", individual.AssignedMean, row.AssignedMean, x => individual.AssignedMean = x);
                 Change(changes, prefix + "SD", individual.AssignedSD, row.AssignedSD, x => individual.AssignedSD = x);
                 Change(changes, prefix + "active", individual.Active, row.Active, x => individual.Active = x);
@@ -143,15 +142,6 @@ namespace gardenor.lims.qc.QC.Configuration
                 changes.Add($"{name} {text(oldValue)} -> {text(newValue)}");
                 set(newValue);
             }
-        }
-
-        /// <summary>
-        /// The lab-system names of a list, for the log texts.
-        /// </summary>
-        private static async Task<Func<int, string>> NamesAsync(Task<string> list)
-        {
-            var names = JsonConvert.DeserializeObject<GlabDDLResultDto>(await list.ConfigureAwait(false)).Data.ToDictionary(x => x.Key, x => x.Value);
-            return id => names.GetValueOrDefault(id);
         }
 
         private void AddLog(Guid configurationId, string changes)
