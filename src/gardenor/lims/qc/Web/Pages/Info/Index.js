@@ -9,9 +9,7 @@ window.qcInfoForm = function (form, url, resultType) {
         e.preventDefault();
         $.post(url, form.serialize(), function (answer) {
             if (!answer.success) {
-                return $(answer).find('[data-valmsg-for]').each(function () {
-                    form.find('[data-valmsg-for="' + $(this).attr('data-valmsg-for') + '"]').replaceWith(this);
-                });
+                return qcShowMessages(form, answer);
             }
             alert(answer.message);
             location.reload();

@@ -26,9 +26,7 @@
                 location.reload();
                 return;
             }
-            $($.parseHTML(result)).find('[data-valmsg-for]').each(function () {
-                $form.find('[data-valmsg-for="' + $(this).attr('data-valmsg-for') + '"]').replaceWith(this);
-            });
+            qcShowMessages($form, result);
         });
     });
 })();
