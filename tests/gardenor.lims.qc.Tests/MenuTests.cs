@@ -33,6 +33,7 @@ namespace gardenor.lims.qc.Tests
             var page = await anonymous.GetAsync("/Info/Index");
             Assert.Equal(HttpStatusCode.Redirect, page.StatusCode);
             Assert.StartsWith("http://localhost/Account/Login", page.Headers.Location.ToString());
+            Assert.StartsWith("http://localhost/Account/Login", (await anonymous.GetAsync("/Review/Index")).Headers.Location.ToString());
 
             var login = await anonymous.PostAsync("/Account/Login", new FormUrlEncodedContent(new Dictionary<string, string>
             {
@@ -45,6 +46,18 @@ namespace gardenor.lims.qc.Tests
             var viewer = await App.SignInAsync("viewer");
             var denied = await viewer.GetAsync("/Configuration/Index");
             Assert.Contains("/Account/AccessDenied", denied.Headers.Location.ToString());
+            Assert.Contains("/Account/AccessDenied", (await viewer.GetAsync("/Settings/Index")).Headers.Location.ToString());
+        }
+
+        [Fact]
+        public async Task Sign_out_form_carries_its_token_and_signs_the_user_out()
+        {
+            var admin = await App.SignInAsync("admin");
+            admin.DefaultRequestHeaders.Remove("RequestVerificationToken");
+            var form = Regex.Match(await admin.GetStringAsync("/Info/Index"), "<form[^>]*/Account/Logout.*?</form>", RegexOptions.Singleline).Value;
+            var logout = await admin.PostAsync("/Account/Logout", new FormUrlEncodedContent(new Dictionary<string, string> { ["__RequestVerificationToken"] = QcApplication.Token(form) }));
+            Assert.Equal(HttpStatusCode.Redirect, logout.StatusCode);
+            Assert.StartsWith("http://localhost/Account/Login", (await admin.GetAsync("/Info/Index")).Headers.Location.ToString());
         }
     }
 }

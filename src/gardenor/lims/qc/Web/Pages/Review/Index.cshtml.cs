@@ -7,6 +7,7 @@ using gardenor.lims.qc.Localization;
 using gardenor.lims.qc.Reviews;
 using gardenor.lims.qc.Shared;
 using gardenor.lims.qc.Web.Pages.Shared;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.Extensions.Localization;
@@ -15,6 +16,7 @@ using Volo.Abp.AspNetCore.Mvc.UI.RazorPages;
 
 namespace gardenor.lims.qc.Web.Pages.Review
 {
+    [Authorize("qc.Review")]
     public class IndexModel : QuaModelBase
     {
         private readonly IReviewAppService _reviewAppService;

@@ -15,6 +15,7 @@ using Volo.Abp.Application.Dtos;
 
 namespace gardenor.lims.qc.Web.Pages.Settings
 {
+    [Authorize("qc.SettingsTemplate")]
     public class IndexModel : qcPageModel
     {
         private readonly IQCSettingsTemplateAppService _settingsTemplateAppService;

@@ -99,7 +99,7 @@ namespace gardenor.lims.qc.Web.Pages.Configuration.EditConfiguration
             var instrumentsData = JsonConvert.DeserializeObject<DDLsResult.GlabDDLResultDto>(instrumentsResult, settings).Data;
             Instruments = instrumentsData.Select(x => new SelectListItem { Text = x.Value, Value = x.Key.ToString() }).ToList();
 
-            // The view reads QCInfo.Id, Name and QcLotNumber directly, so a null QCInfo would fail
+            // The view reads QCInfo.Id, Name and QCLotNumber directly, so a null QCInfo would fail
             // during rendering despite the disabled checks in the markup.
             QCInfo = await QCInfoAppService.GetAsync(ConfigurationDto.QCInfoId).ConfigureAwait(false);
             var QCLotNumberResults = await QCInfoAppService.GetQcLotNumbersByLabDepertmentIdAsync(QCInfo.LabDepartmentId).ConfigureAwait(false);

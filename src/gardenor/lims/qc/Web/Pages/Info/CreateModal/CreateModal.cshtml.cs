@@ -20,6 +20,9 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
     public partial class IndexModel : qcPageModel
     {
         public IConfiguredGlabProxy GlabProxyConfigured;
+        /// <summary>
+        /// BindProperty binds on POST only, so GET renders the instance set in the constructor.
+        /// </summary>
         [BindProperty]
         public CreateUpdateQCInfoDto Info { get; set; }
         public List<SelectListItem> LabDepartmentsSelectList { get; set; } = new List<SelectListItem>();
@@ -31,7 +34,7 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
         [BindProperty]
         public List<SelectListItem> QCLevelList { get; set; } = new List<SelectListItem>();
         /// <summary>
-        /// Only fills the dropdown sources; Info stays null until a post binds it.
+        /// Only fills the dropdown sources.
         /// </summary>
         public async Task OnGetAsync()
         {

@@ -19,9 +19,6 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
     /// </summary>
     public partial class IndexModel : qcPageModel
     {
-        /// <summary>
-        /// BindProperty binds on POST only, so GET renders the instance set in the constructor.
-        /// </summary>
         private readonly IQCInfoAppService _IQCApppService;
         private readonly IQCLevelAppService QCLevelAppService;
 

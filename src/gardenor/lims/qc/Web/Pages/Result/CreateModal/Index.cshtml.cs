@@ -27,6 +27,7 @@ namespace gardenor.lims.qc.Web.Pages.Result.CreateModal
 
         public async Task OnGetAsync()
         {
+            // The view writes its date text only for a non-null ResultDate.
             Result ??= new CreateQCResultDto { ResultDate = DateTime.Now };
             var tests = JsonConvert.DeserializeObject<GlabDDLResultDto>(await GlabProxyConfigured.GetTestsAsync().ConfigureAwait(false)).Data;
             TestSelectList = tests.Select(x => new SelectListItem(x.Value, x.Key.ToString())).ToList();

@@ -11,6 +11,7 @@ using gardenor.lims.qc.Reviews;
 
 namespace gardenor.lims.qc.Web.Pages.Review.Troubleshooting
 {
+    [Authorize("qc.Review")]
     public class IndexModel : qcPageModel
     {        
         private readonly IReviewAppService _reviewAppService;

@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using gardenor.lims.qc.QC.SettingsTemplate;
@@ -12,6 +13,7 @@ using Volo.Abp.Application.Dtos;
 
 namespace gardenor.lims.qc.Web.Pages.Settings.CreateSettingsTemplate
 {
+    [Authorize("qc.SettingsTemplate")]
     public class IndexModel : qcPageModel
     {
 
