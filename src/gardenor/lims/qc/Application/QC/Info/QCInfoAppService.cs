@@ -56,7 +56,7 @@ namespace gardenor.lims.qc.QC.Info
             var info = new QCInfo { Id = Guid.NewGuid() };
             DbContext.QCInfos.Add(Copy(input, info));
             await DbContext.SaveChangesAsync().ConfigureAwait(false);
-            return new QCInfoSaveResultDto { Success = true };
+            return new QCInfoSaveResultDto { Success = true, Id = info.Id };
         }
 
         public async Task UpdateAsync(Guid id, CreateUpdateQCInfoDto input)

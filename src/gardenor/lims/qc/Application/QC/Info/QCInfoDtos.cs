@@ -40,5 +40,6 @@ namespace gardenor.lims.qc.QC.Info
     public class QCInfoSaveResultDto
     {
         public bool Success { get; set; }
+        public Guid Id { get; set; }
     }
 }

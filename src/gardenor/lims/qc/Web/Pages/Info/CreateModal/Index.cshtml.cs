@@ -34,16 +34,17 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
         {
             if (ModelState.IsValid)
             {
-                int qcInfoId = 0;
+                Guid qcInfoId = Guid.Empty;
                 bool saveResult = true;
                 try
                 {
                     var response = await _IQCApppService.AddInfoAsync(Info);
                     Console.Write(response.Success.Equals(true));
                     saveResult = response.Success.Equals(false) ? false : true;
+                    qcInfoId = response.Id;
                     
                     // TempData carries the banner to the next rendered page, while saveResult
-                    // picks the JSON message.
+                    // picks the JSON success flag and message.
                     if (response.Success.Equals(true))
                         TempData["success"] = "QC Info added successfully!";
                     else
@@ -59,7 +60,7 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
                 return new OkObjectResult(new
                 {
                     showModal = false,
-                    success = true,
+                    success = saveResult,
                     message = saveResult == true ?
                     L[$"Info:{(saveResult == true ? "SaveSuccess" : "SaveFailure")}"].Value : "No Test added, please add a test.",
                     id = qcInfoId
