@@ -19,12 +19,12 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
     /// </summary>
     public partial class IndexModel : qcPageModel
     {
-        private readonly IQCInfoAppService _IQCApppService;
+        private readonly IQCInfoAppService QCInfoAppService;
         private readonly IQCLevelAppService QCLevelAppService;
 
-        public IndexModel(IQCInfoAppService IQCApppService, IConfiguredGlabProxy glabProxyConfigured, IQCLevelAppService qCLevelAppService)
+        public IndexModel(IQCInfoAppService qCInfoAppService, IConfiguredGlabProxy glabProxyConfigured, IQCLevelAppService qCLevelAppService)
         {
-            _IQCApppService = IQCApppService;
+            QCInfoAppService = qCInfoAppService;
             QCLevelAppService = qCLevelAppService;
             GlabProxyConfigured = glabProxyConfigured;
             Info = new CreateUpdateQCInfoDto();
@@ -38,7 +38,7 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
                 bool saveResult = true;
                 try
                 {
-                    var response = await _IQCApppService.AddInfoAsync(Info);
+                    var response = await QCInfoAppService.AddInfoAsync(Info);
                     Console.Write(response.Success.Equals(true));
                     saveResult = response.Success.Equals(false) ? false : true;
                     qcInfoId = response.Id;
