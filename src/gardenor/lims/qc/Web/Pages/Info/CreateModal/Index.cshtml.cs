@@ -39,13 +39,13 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
                 try
                 {
                     var response = await QCInfoAppService.AddInfoAsync(Info);
-                    Console.Write(response.Success.Equals(true));
-                    saveResult = response.Success.Equals(false) ? false : true;
+                    Console.Write(response.Success);
+                    saveResult = response.Success;
                     qcInfoId = response.Id;
                     
                     // TempData carries the banner to the next rendered page, while saveResult
                     // picks the JSON success flag and message.
-                    if (response.Success.Equals(true))
+                    if (response.Success)
                         TempData["success"] = "QC Info added successfully!";
                     else
                         TempData["error"] = "No Test added, please add a test.";
@@ -61,8 +61,8 @@ namespace gardenor.lims.qc.Web.Pages.Info.CreateModal
                 {
                     showModal = false,
                     success = saveResult,
-                    message = saveResult == true ?
-                    L[$"Info:{(saveResult == true ? "SaveSuccess" : "SaveFailure")}"].Value : "No Test added, please add a test.",
+                    message = saveResult ?
+                    L["Info:SaveSuccess"].Value : "No Test added, please add a test.",
                     id = qcInfoId
                 });
 
