@@ -40,7 +40,7 @@ namespace gardenor.lims.qc.Web.Pages.Settings
             filter.SkipCount = (currentPage - 1) * filter.MaxResultCount;
             Templates = await _settingsTemplateAppService.GetListAsync(filter);
 
-            TotalPages = (int)Math.Ceiling((decimal)Templates.TotalCount / (decimal)filter.MaxResultCount);
+            TotalPages = (int)Math.Ceiling((decimal)Templates.TotalCount / filter.MaxResultCount);
 
             this.CurrentPage = filter.SkipCount == 0 ? 1 : (filter.SkipCount / filter.MaxResultCount + 1);
 

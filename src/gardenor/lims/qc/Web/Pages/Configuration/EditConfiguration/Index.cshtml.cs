@@ -83,8 +83,7 @@ namespace gardenor.lims.qc.Web.Pages.Configuration.EditConfiguration
         /// </summary>
         public async Task OnGetAsync()
         {
-            var result = await QCConfigurationAppService.GetConfigurationForUpdateAsync(Id).ConfigureAwait(false);
-            ConfigurationDto = result;
+            ConfigurationDto = await QCConfigurationAppService.GetConfigurationForUpdateAsync(Id).ConfigureAwait(false);
 
             var departmentResult = await ConfiguredGlabProxy.GetLabDepartmentsAsync().ConfigureAwait(false);
 

@@ -54,8 +54,7 @@ namespace gardenor.lims.qc.Web.Pages.Info.EditModal
         /// </summary>
         public async Task OnGetAsync()
         {
-            var qCInfo = await QCInfoAppService.GetInfoForUpdateWithLevelAsync(Id).ConfigureAwait(false);
-            Info = qCInfo;
+            Info = await QCInfoAppService.GetInfoForUpdateWithLevelAsync(Id).ConfigureAwait(false);
             // A second fetch of the same record, used only for its level; this supplies the result
             // type that picks which levels are offered.
             var level = await QCInfoAppService.GetWithLevelAsync(Id).ConfigureAwait(false);

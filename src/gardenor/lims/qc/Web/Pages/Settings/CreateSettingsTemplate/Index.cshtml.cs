@@ -66,7 +66,7 @@ namespace gardenor.lims.qc.Web.Pages.Settings.CreateSettingsTemplate
         public async Task<IActionResult> OnPostUpdateAsync(CreateSettingsTemplateViewModel viewModel)
         {
 
-            var SettingsTemplateDto = await _settingsService.UpdateSettingsTemplate(new SettingsTemplateDto
+            await _settingsService.UpdateSettingsTemplate(new SettingsTemplateDto
             {
                 Id = viewModel.Id,
                 Name = viewModel.Name,
